@@ -1,0 +1,11 @@
+using TachiFox3.Common.Light.Models.Validation;
+
+namespace TachiFox3.Validation.ActivityValidation.Periods
+{
+    public class TwentyFourHourPeriod : AbstractPeriod
+    {
+        public TwentyFourHourPeriod()
+        {
+        }
+    }
+}

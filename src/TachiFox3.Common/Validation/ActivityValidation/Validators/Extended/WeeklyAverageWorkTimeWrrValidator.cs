@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TachiFox3.Common.Light.Models;
+using TachiFox3.Common.Light.Models.BinaryData;
+using TachiFox3.Common.Light.Models.Validation;
+using TachiFox3.Validation.ActivityValidation.Options;
+
+namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
+{
+    public class WeeklyAverageWorkTimeWrrValidator
+        : BaseValidator<WeeklyAverageWorkTimeWrrValidator>
+    {
+        public WeeklyAverageWorkTimeWrrValidator()
+        {
+        }
+
+        public override IList<IValidationResult> Validate(
+            IList<IValidatableActivity> activities,
+            IValidationOption options,
+            ValidationRule rule)
+        {
+            var list = new List<IValidationResult>();
+
+            var result = new ValidationResult();
+            result.State = ValidationResultState.Valid;
+
+            var limit = options.LimitingTimeSpan;
+
+            var duration = new TimeSpan();
+
+            var activitiesToValidate = activities.Where(x =>
+                x.Type != ActivityType.Break &&
+                x.Type != ActivityType.None);
+
+            foreach (var activity in activitiesToValidate)
+            {
+                if (limit < duration)
+                {
+                    if (options.GetExactInfractionTime == true)
+                    {
+                        var wut = duration - options.MaxWeeklyWorkingTime;
+                        result.Date = activity.StartDateUTC + wut;
+                    }
+                    else
+                    {
+                        result.Date = activity.StartDateUTC;
+                    }
+
+                    result.State = ValidationResultState.Invalid;
+                    continue;
+                }
+
+                duration += activity.Duration;
+            }
+
+            list.Add(result);
+
+            return list;
+        }
+    }
+}
