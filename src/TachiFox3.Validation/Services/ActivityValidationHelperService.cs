@@ -90,6 +90,8 @@ namespace TachiFox3.Validation.Services
 
                 validatableActivity.Type = ActivityType.Idle;
 
+                validatableActivity.UpdateDuration();
+
                 currentDay.StartDateUTC = validatableActivity.StartDateUTC;
 
                 currentDay.Activities.Add(validatableActivity);
@@ -161,11 +163,13 @@ namespace TachiFox3.Validation.Services
             {
                 ValidatableActivity validatableActivity = new ValidatableActivity();
 
-                validatableActivity.StartDateUTC = new DateTime(lastActivity.StartDateUTC.Year, lastActivity.StartDateUTC.Month, lastActivity.StartDateUTC.Day).AddTicks(lastActivity.EndDateUTC.TimeOfDay.Ticks);
+                validatableActivity.StartDateUTC = new DateTime(lastActivity.EndDateUTC.Year, lastActivity.EndDateUTC.Month, lastActivity.EndDateUTC.Day).AddTicks(lastActivity.EndDateUTC.TimeOfDay.Ticks);
 
-                validatableActivity.EndDateUTC = new DateTime(lastActivity.StartDateUTC.Year, lastActivity.StartDateUTC.Month, lastActivity.StartDateUTC.Day).AddTicks(endOfDay.Ticks);
+                validatableActivity.EndDateUTC = new DateTime(lastActivity.EndDateUTC.Year, lastActivity.EndDateUTC.Month, lastActivity.EndDateUTC.Day).AddTicks(endOfDay.Ticks);
 
                 validatableActivity.Type = ActivityType.Idle;
+
+                validatableActivity.UpdateDuration();
 
                 IPeriod period = calendarDays.LastOrDefault();
 
@@ -719,6 +723,7 @@ namespace TachiFox3.Validation.Services
                         if (firstActivity.StartDateUTC < start)
                         {
                             firstActivity.StartDateUTC = start;
+                            firstActivity.UpdateDuration();
                         }
                         //add idle part
                         else if (firstActivity.StartDateUTC > start)
@@ -736,6 +741,7 @@ namespace TachiFox3.Validation.Services
                         if (lastActivity.EndDateUTC > end)
                         {
                             lastActivity.EndDateUTC = end;
+                            lastActivity.UpdateDuration();
                         }
                         //add idle part
                         else if (lastActivity.EndDateUTC < end)
@@ -1180,7 +1186,7 @@ namespace TachiFox3.Validation.Services
 
         public IList<IValidatableActivity> GetWorkActivities(IList<IValidatableActivity> activities, TimeSpan breakThreshold)
         {
-            return activities.Where(x => x.Type == ActivityType.Break || x.Type == ActivityType.Driving || x.Type == ActivityType.Other ||
+            return activities.Where(x => x.Type == ActivityType.Working || x.Type == ActivityType.Driving || x.Type == ActivityType.Other ||
                     (x.Type == ActivityType.Idle && x.Duration < breakThreshold)).ToList();
         }
 

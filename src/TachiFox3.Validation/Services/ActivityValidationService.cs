@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.ActivityValidation.Options;
 using TachiFox3.Validation.ActivityValidation.Periods;
@@ -26,11 +27,28 @@ namespace TachiFox3.Validation.Services
             return validationResults;
         }
 
+        public IList<IValidationResult> ValidateArv26Activities(IList<IValidatableActivity> activities, IValidationOption options)
+        {
+            if (options == null)
+            {
+                options = new DefaultValidationOptions();
+            }
+            var validationResults = new List<IValidationResult>();
+            for (var weekStart = activities.First().StartDateUTC.Date; weekStart < activities.Last().EndDateUTC; weekStart = weekStart.AddDays(7))
+            {
+                var period = _activityValidationHelperService.GetCalendarWeek(activities, weekStart, weekStart.AddDays(7));
+                validationResults.AddRange(ValidateWeeklyWorkingTimeMaxTask(period, options));
+                validationResults.AddRange(ValidateDailySteeringTimeBreakMinTask(period, options));
+                validationResults.AddRange(ValidateDailySteeringTimeTwiceMaxTask(period, options));
+            }
+            return validationResults;
+        }
+
         private IList<IValidationResult> ValidateWeeklyActivitiesSerial(IList<IValidatableActivity> activities, IList<IValidatableActivity> additionalActivities, IValidationOption options)
         {
             var validationResults = new List<IValidationResult>();
-            var period = _activityValidationHelperService.GetCalendarWeek(activities);
-            var additionalPeriod = _activityValidationHelperService.GetCalendarWeek(additionalActivities);
+            var period = _activityValidationHelperService.GetCalendarWeek(activities, null, null);
+            var additionalPeriod = _activityValidationHelperService.GetCalendarWeek(additionalActivities, null, null);
 
             validationResults.AddRange(ValidateWeeklySteeringTimeMaxTask(period, options));
             validationResults.AddRange(ValidateWeeklyWorkingTimeMaxTask(period, options));

@@ -40,9 +40,9 @@ namespace TachiFox3.Validation.Services
                     singleResults.AddRange(validator.Validate(day.Activities, limit, ValidationRule.DailySteeringTimeTwiceMax));
                 }
 
-                if (singleResults.Count > options.MaxWeeklySteeringTimesLong)
+                if (singleResults.Count(x => x.State == ValidationResultState.Invalid) > options.MaxWeeklySteeringTimesLong)
                 {
-                    result.Add(singleResults.ElementAt(options.MaxWeeklySteeringTimesLong));
+                    result.Add(singleResults.Where(x => x.State == ValidationResultState.Invalid).ElementAt(options.MaxWeeklySteeringTimesLong));
                 }
                 else
                 {
@@ -168,9 +168,14 @@ namespace TachiFox3.Validation.Services
                 TimeSpan duration = default(TimeSpan);
                 int steeringWeeks = 1;
 
+                for (DateTime weekStart = activities.First().StartDateUTC.Date; weekStart < activities.Last().EndDateUTC; weekStart = weekStart.AddDays(7))
+                {
+                    schedule.Add(_activityValidationHelperService.GetCalendarWeek(activities, weekStart, weekStart.AddDays(7)).Activities);
+                }
+
                 foreach (var week in schedule)
                 {
-                    IList<IValidatableActivity> weeklyActivities = _activityValidationHelperService.GetWorkActivities(activities, options);
+                    IList<IValidatableActivity> weeklyActivities = _activityValidationHelperService.GetWorkActivities(week, options);
                     duration = duration.Add(validator.GetActivityDuration(weeklyActivities));
                     TimeSpan averageDuration = new TimeSpan(duration.Ticks / steeringWeeks++);
                     if (averageDuration > options.MaxWeekly26SteeringTime)

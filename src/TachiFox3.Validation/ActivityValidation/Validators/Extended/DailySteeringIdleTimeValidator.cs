@@ -100,7 +100,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                                     {
                                         r.State = ValidationResultState.Failed;
                                         r.Rule = rule;
-                                        r.Date = GetInfractionTime(options.GetExactInfractionTime, act, options.MaxSteeringPeriodWithoutBreak, sharedDrivingHours);
+                                        r.Date = GetInfractionTime(options.GetExactInfractionTime, act, sharedDrivingHours + act.Duration, options.MaxSteeringPeriodWithoutBreak);
                                         r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
 
                                         results.Add(r);
@@ -114,7 +114,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                                 {
                                     r.Rule = rule;
                                     r.State = ValidationResultState.Failed;
-                                    r.Date = GetInfractionTime(options.GetExactInfractionTime, act, options.MaxSteeringPeriodWithoutBreak, sharedDrivingHours);
+                                    r.Date = GetInfractionTime(options.GetExactInfractionTime, act, sharedDrivingHours + act.Duration, options.MaxSteeringPeriodWithoutBreak);
                                     r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
 
                                     results.Add(r);

@@ -33,15 +33,19 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
             //Felülírjuk az opcióként átadott értéket mivel ilyenkor nem a napi 9 óra, hanem a legfeljebb 10 óra a cél
             var customOptions = options.Clone();
             customOptions.LimitingTimeSpan = options.MaxDailySteeringTimeLong;
+            customOptions.Comparison = ValidationOptionComparison.LessThanOrEqualTo;
 
             //Legfeljebb 2x10 órás periódusok vizsgálata
             var ss = new BasicValidator(ActivityType.Steering);
             var steeringDetails = new List<IValidationResult>();
-            steeringDetails.AddRange(ss.Validate(activities.ToList(), customOptions, ValidationRule.DailySteeringTime));
-
-            if (steeringDetails.Count > options.MaxWeeklySteeringTimesLong)
+            foreach (var day in activities.GroupBy(x => x.StartDateUTC.Date))
             {
-                results.Add(steeringDetails.ElementAt(options.MaxWeeklySteeringTimesLong));
+                steeringDetails.AddRange(ss.Validate(day.ToList(), customOptions, ValidationRule.DailySteeringTime));
+            }
+
+            if (steeringDetails.Count(x => x.State == ValidationResultState.Invalid) > options.MaxWeeklySteeringTimesLong)
+            {
+                results.Add(steeringDetails.Where(x => x.State == ValidationResultState.Invalid).ElementAt(options.MaxWeeklySteeringTimesLong));
             }
 
             return results;

@@ -153,7 +153,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                         continue; // Ha hat 45 perces van
                     else
                     {
-                        var rule = ValidationRule.DailyDrivingRest;
+                        var drivingRestRule = ValidationRule.DailyDrivingRest;
                         var date = default(DateTime);
                         var timeLimit = new TimeSpan(9, 0, 0);
                         date = FindOvertime(acts, timeLimit);
@@ -162,7 +162,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                         r.State = ValidationResultState.Failed;
                         r.Date = date;
                         r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
-                        r.Rule = rule;
+                        r.Rule = drivingRestRule;
 
                         results.Add(r);
                     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.ActivityValidation.Options;
 
@@ -13,6 +14,21 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
         /// </summary>
         public DailyWorkingTimeBigger2x9Validator()
         {
+        }
+
+        /// <summary>
+        /// Napi munkaidő vizsgálata legfeljebb 9 óra
+        /// </summary>
+        /// <param name="activities">Tevékenységek listája, a listára szűrve.</param>
+        /// <param name="options">Validációs szabály opciói</param>
+        /// <returns>Validációs eredmények</returns>
+        public override IList<IValidationResult> Validate(IList<IValidatableActivity> activities, IValidationOption options, ValidationRule rule)
+        {
+            var customOptions = options.Clone();
+            customOptions.LimitingTimeSpan = options.MaxWorkingDayLong;
+            customOptions.Comparison = ValidationOptionComparison.LessThanOrEqualTo;
+
+            return new WorkingTimeValidator().Validate(activities, customOptions, rule);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TachiFox3.Common.Light.Extensions;
 using TachiFox3.Common.Light.Models;
-using TachiFox3.Common.Light.Models.BinaryData;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.ActivityValidation.Options;
 

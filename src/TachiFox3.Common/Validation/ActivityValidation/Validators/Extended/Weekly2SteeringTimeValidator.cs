@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TachiFox3.Common.Light.Models;
-using TachiFox3.Common.Light.Models.BinaryData;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.ActivityValidation.Options;
 
@@ -46,7 +45,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                 if (options.GetExactInfractionTime == true)
                 {
                     var wut = duration - limit;
-                    result.Date = activity.StartDateUTC + wut;
+                    result.Date = activity.EndDateUTC - wut;
                 }
                 else
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TachiFox3.Common.Light.Models;
-using TachiFox3.Common.Light.Models.BinaryData;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.ActivityValidation.Options;
 
@@ -22,6 +21,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
             var list = new List<IValidationResult>();
 
             var result = new ValidationResult();
+            result.Rule = rule;
             result.State = ValidationResultState.Valid;
 
             var limit = options.LimitingTimeSpan;
@@ -34,12 +34,14 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
 
             foreach (var activity in activitiesToValidate)
             {
+                duration += activity.Duration;
+
                 if (limit < duration)
                 {
                     if (options.GetExactInfractionTime == true)
                     {
-                        var wut = duration - options.MaxWeeklyWorkingTime;
-                        result.Date = activity.StartDateUTC + wut;
+                        var wut = duration - limit;
+                        result.Date = activity.EndDateUTC - wut;
                     }
                     else
                     {
@@ -47,10 +49,8 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                     }
 
                     result.State = ValidationResultState.Invalid;
-                    continue;
+                    break;
                 }
-
-                duration += activity.Duration;
             }
 
             list.Add(result);
