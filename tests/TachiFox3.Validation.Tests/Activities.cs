@@ -15,6 +15,9 @@ namespace TachiFox3.Validation.Tests
         public static readonly DateTime Monday = new DateTime(2026, 11, 30);
 
         public const string WorkDay = "R6 D4 R0:45 D4 W1:15 R8";
+        public const string NineAndAHalfHours = "R6 D4 R0:45 D4 R0:45 D1:30 R7";
+        public const string TenHours = "R6 D4 R0:45 D4 R0:45 D2 R6:30";
+        public const string ElevenHours = "R6 D4 R0:45 D4 R0:45 D3 R5:30";
 
         public static List<IValidatableActivity> Day(DateTime start, string plan)
         {

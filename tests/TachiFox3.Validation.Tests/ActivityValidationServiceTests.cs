@@ -30,7 +30,7 @@ namespace TachiFox3.Validation.Tests
         [Fact]
         public void ValidateWeeklyActivities_MondayWith11HoursOfDriving_DailySteeringTimeMaxInvalidAtTheTenthHour()
         {
-            var week = Week(Monday, "R6 D4 R0:45 D4 R0:45 D3 R5:30");
+            var week = Week(Monday, ElevenHours);
 
             var results = _service.ValidateWeeklyActivities(week, Week(Monday.AddDays(7)), null);
 

@@ -10,7 +10,6 @@ namespace TachiFox3.Validation.Tests
 {
     public class ValidationRuleValidatorServiceTests
     {
-        private const string TenHours = "R6 D4 R0:45 D4 R0:45 D2 R6:30";
         private const string TwelveHours = "R6 D4 R0:10 D4 R0:50 W3:50 R5:10";
 
         private readonly IValidationRuleValidatorService _rules = new ValidationRuleValidatorService(new ActivityValidationHelperService());
@@ -44,7 +43,7 @@ namespace TachiFox3.Validation.Tests
         [Fact]
         public void ValidateDailySteeringTimeMax_TenHoursAllowed_ElevenHoursInvalidAtTheTenthHour()
         {
-            var week = Week(Monday, TenHours, WorkDay, "R6 D4 R0:45 D4 R0:45 D3 R5:30");
+            var week = Week(Monday, TenHours, WorkDay, ElevenHours);
 
             var results = _rules.ValidateDailySteeringTimeMax(week, Limit(_options.MaxDailySteeringTimeLong));
 
@@ -52,9 +51,9 @@ namespace TachiFox3.Validation.Tests
         }
 
         [Theory]
-        [InlineData(new[] { "R6 D4 R0:45 D4 R0:45 D1:30 R7", "R6 D4 R0:45 D4 R0:45 D1:30 R7", WorkDay, "R6 D4 R0:45 D4 R0:45 D1:30 R7" },
+        [InlineData(new[] { NineAndAHalfHours, NineAndAHalfHours, WorkDay, NineAndAHalfHours },
             "DailySteeringTimeTwiceMax Invalid 12-03 16:30")]
-        [InlineData(new[] { WorkDay, WorkDay, "R6 D4 R0:45 D4 R0:45 D1:30 R7" }, "DailySteeringTimeTwiceMax Valid")]
+        [InlineData(new[] { WorkDay, WorkDay, NineAndAHalfHours }, "DailySteeringTimeTwiceMax Valid")]
         public void ValidateDailySteeringTimeTwiceMax_ThirdDayAboveNineHoursInvalid(string[] days, string expected)
         {
             var results = _rules.ValidateDailySteeringTimeTwiceMax(Week(Monday, days), _options);

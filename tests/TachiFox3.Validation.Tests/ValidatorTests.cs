@@ -13,7 +13,6 @@ namespace TachiFox3.Validation.Tests
 {
     public class ValidatorTests
     {
-        private const string ElevenHours = "R6 D4 R0:45 D4 R0:45 D3 R5:30";
         private const string TwelveHours = "R6 D4 R0:45 D4 R0:45 W4 R4:30";
 
         private readonly DefaultValidationOptions _options = new DefaultValidationOptions();
@@ -43,7 +42,7 @@ namespace TachiFox3.Validation.Tests
 
         [Theory]
         [InlineData(WorkDay, "DailySteeringTime Valid")]
-        [InlineData("R6 D4 R0:45 D4 R0:45 D1:30 R7", "DailySteeringTime Invalid 11-30 16:30")]
+        [InlineData(NineAndAHalfHours, "DailySteeringTime Invalid 11-30 16:30")]
         public void DailySteeringTimeValidator_NineHoursADay(string day, string expected)
         {
             var results = new DailySteeringTimeValidator().Validate(Day(Monday, day), _options, ValidationRule.DailySteeringTime);
@@ -122,9 +121,8 @@ namespace TachiFox3.Validation.Tests
         [Fact]
         public void Weekly2SteeringTimeValidator_InvalidAfter90Hours()
         {
-            var tenHours = "R6 D4 R0:45 D4 R0:45 D2 R6:30";
-            var activities = Week(Monday, tenHours, tenHours, tenHours, tenHours, tenHours);
-            activities.AddRange(Week(Monday.AddDays(7), tenHours, tenHours, tenHours, tenHours, tenHours));
+            var activities = Week(Monday, TenHours, TenHours, TenHours, TenHours, TenHours);
+            activities.AddRange(Week(Monday.AddDays(7), TenHours, TenHours, TenHours, TenHours, TenHours));
 
             var results = new Weekly2SteeringTimeValidator().Validate(activities, _options, ValidationRule.Weekly2SteeringTimeMax);
 
