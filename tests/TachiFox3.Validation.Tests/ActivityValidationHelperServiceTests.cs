@@ -52,6 +52,7 @@ namespace TachiFox3.Validation.Tests
 
             Assert.Equal("Mon 16:00-Tue 06:00 14h | Tue 20:00-Wed 06:00 10h | Wed 00:00-Wed 00:00 0h | Thu 00:00-Thu 00:00 0h | "
                 + "Fri 00:00-Fri 00:00 0h | Sat 00:00-Sat 00:00 0h | Sun 00:00-Sun 00:00 0h", Periods(periods));
+            Assert.Equal("Mon 10:00-Tue 04:00 13h", Periods(new[] { _helper.GetDailyIdlePeriod(Day(At(0, 6), "D4 R3 D4 W1 R10")) }));
         }
 
         [Fact]
@@ -62,6 +63,8 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal("Mon 00:00-Mon 00:00 168h", Periods(new[] { week }));
             Assert.Equal("Break Mon 00:00-Mon 06:00 6h", Describe(week.Activities.Take(1)));
             Assert.Equal("Break Mon 16:00-Mon 00:00 152h", Describe(week.Activities.Skip(5)));
+            Assert.Equal("Break Mon 00:00-Mon 06:00 6h", Describe(_helper.GetCalendarWeek(Day(At(-1, 20), "D2 R8 D4 R158"), null, null).Activities.Take(1)));
+            Assert.Equal("Break Mon 00:00-Wed 06:00 54h", Describe(_helper.GetCalendarWeek(Day(At(2, 6), "D4 R110"), null, null).Activities.Take(1)));
         }
 
         [Fact]
@@ -86,6 +89,7 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal("Driving Mon 06:00-Mon 11:10 5.166666666666667h; Break Mon 11:10-Mon 11:40 0.5h; Available Mon 11:40-Mon 12:40 1h",
                 Describe(_helper.MergeWorkingActivitiesAndCopy(activities)));
             Assert.Equal(source, Describe(activities));
+            Assert.Equal("Break Mon 00:00-Mon 06:00 6h; Driving Mon 06:00-Mon 11:00 5h", Describe(_helper.MergeWorkingActivitiesAndCopy(Day(Monday, "R6 D4 W1"))));
 
             _helper.MergeActivities(ref activities);
             Assert.Equal(5, activities.Count);

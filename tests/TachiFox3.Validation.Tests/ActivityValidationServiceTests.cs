@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TachiFox3.Common.Light.Models.Validation;
 using TachiFox3.Validation.Services;
@@ -38,6 +39,14 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal(ValidationRule.DailySteeringTimeMax, invalid.Rule);
             Assert.Equal(At(0, 17, 30), invalid.Date);
             Assert.Equal("17:30", invalid.Remark);
+        }
+
+        [Fact]
+        public void ValidateWeeklyActivities_NoFollowingDaysYet_WeekValidated()
+        {
+            var results = _service.ValidateWeeklyActivities(Week(Monday, ElevenHours), new List<IValidatableActivity>(), null);
+
+            Assert.Equal("DailySteeringTimeMax Invalid 11-30 17:30", Describe(results.Where(x => x.State == ValidationResultState.Invalid)));
         }
 
         [Theory]

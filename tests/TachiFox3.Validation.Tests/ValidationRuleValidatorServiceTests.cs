@@ -103,6 +103,19 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal("Weekly26SteeringTimeMax Invalid 12-07 00:00", Describe(results));
         }
 
+        [Fact]
+        public void Validate26WeeklyAverageWorkingTimeMax_WeekWithoutActivities_AverageStillChecked()
+        {
+            const string FourteenHours = "R6 W14 R4";
+            var activities = Week(Monday, FourteenHours, FourteenHours, FourteenHours, FourteenHours, FourteenHours, FourteenHours, FourteenHours);
+            activities.AddRange(Week(Monday.AddDays(14)));
+
+            var results = _rules.Validate26WeeklyAverageWorkingTimeMax(activities, _options);
+
+            Assert.Equal("Weekly26SteeringTimeMax Invalid 11-30 00:00; Weekly26SteeringTimeMax Invalid 01-01 00:00; "
+                + "Weekly26SteeringTimeMax Invalid 12-14 00:00", Describe(results));
+        }
+
         [Theory]
         [InlineData("R6 D2 R0:15 D2 R0:30 D4 R9:15", "DailySteeringIdleTimeMin Valid")]
         [InlineData("R6 D6 R1 D4 R7", "DailySteeringIdleTimeMin Invalid 11-30 10:30")]

@@ -40,12 +40,25 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal(expected, Describe(results));
         }
 
-        [Theory]
-        [InlineData(WorkDay, "DailySteeringTime Valid")]
-        [InlineData(NineAndAHalfHours, "DailySteeringTime Invalid 11-30 16:30")]
-        public void DailySteeringTimeValidator_NineHoursADay(string day, string expected)
+        [Fact]
+        public void BasicValidator_SingleWithoutActivities_Invalid()
         {
-            var results = new DailySteeringTimeValidator().Validate(Day(Monday, day), _options, ValidationRule.DailySteeringTime);
+            var options = Options(TimeSpan.FromHours(9), ValidationOptionComparison.GreaterThanOrEqualTo, ValidationOptionOperation.Single);
+
+            var results = new BasicValidator(ActivityType.Break).Validate(new List<IValidatableActivity>(), options, ValidationRule.None);
+
+            Assert.Equal("BasicValidator Invalid 01-01 00:00", Describe(results));
+        }
+
+        [Theory]
+        [InlineData(WorkDay, ValidationOptionOperation.Sum, "DailySteeringTime Valid")]
+        [InlineData(NineAndAHalfHours, ValidationOptionOperation.Sum, "DailySteeringTime Invalid 11-30 16:30")]
+        [InlineData(NineAndAHalfHours, ValidationOptionOperation.Single, "DailySteeringTime Valid")]
+        public void DailySteeringTimeValidator_NineHoursADay_OperationKept(string day, ValidationOptionOperation operation, string expected)
+        {
+            var options = new DefaultValidationOptions { Operation = operation };
+
+            var results = new DailySteeringTimeValidator().Validate(Day(Monday, day), options, ValidationRule.DailySteeringTime);
 
             Assert.Equal(expected, Describe(results));
         }
@@ -81,6 +94,7 @@ namespace TachiFox3.Validation.Tests
         [Theory]
         [InlineData("D4 R0:45 D4 W1:15 A4 R10", "DailyIdleTime Invalid 12-01 06:00")]
         [InlineData("D4 R3 D4 W1:15 R9", "DailyIdleTime Valid")]
+        [InlineData("D4 R0:45 D4 W1:15 R8", "DailyIdleTime Invalid 11-30 00:00")]
         public void DailyIdleTimeValidator_RestUnder11HoursNeedsAThreeHourPart(string day, string expected)
         {
             var results = new DailyIdleTimeValidator().Validate(Day(At(0, 6), day), _options, ValidationRule.Undefined);
@@ -88,14 +102,17 @@ namespace TachiFox3.Validation.Tests
             Assert.Equal(expected, Describe(results));
         }
 
-        [Fact]
-        public void DailySteeringIdleTimeValidator_TwoQuarterHourBreaks_InvalidAtFourAndAHalfHours()
+        [Theory]
+        [InlineData("R6 D3 R0:15 D2 R0:15 D2 R10:30", "DailySteeringIdleTimeMin Invalid 11-30 10:45")]
+        [InlineData("R19 D1 W0:10 D4:30 R0:45 D1 R10", "DailySteeringIdleTimeMin Invalid 11-30 23:40")]
+        [InlineData("R18:15 D3 W0:15 D2:30", "DailySteeringIdleTimeMin Invalid 11-30 23:00")]
+        public void DailySteeringIdleTimeValidator_InvalidAtFourAndAHalfHours_AlsoAcrossMidnightAndAtTheEnd(string day, string expected)
         {
             var validator = new DailySteeringIdleTimeValidator(new ActivityValidationHelperService());
 
-            var results = validator.Validate(Day(Monday, "R6 D3 R0:15 D2 R0:15 D2 R10:30"), _options, ValidationRule.DailySteeringIdleTimeMin);
+            var results = validator.Validate(Day(Monday, day), _options, ValidationRule.DailySteeringIdleTimeMin);
 
-            Assert.Equal("DailySteeringIdleTimeMin Invalid 11-30 10:45", Describe(results));
+            Assert.Equal(expected, Describe(results));
         }
 
         [Fact]

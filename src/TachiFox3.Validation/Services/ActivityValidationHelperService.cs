@@ -426,7 +426,7 @@ namespace TachiFox3.Validation.Services
                         //check for previous activities that have a breakthreshhold > dailyBreakPart1 && dailyBreakPart1 < dailyBreakPart2
                         if (lastActivity.Duration >= dailyIdleTimeShort)
                         {
-                            activityToCutDayAt = activities.FirstOrDefault(x => dailyBreakPart1 <= x.Duration && x.Duration < dailyBreakPart2);
+                            activityToCutDayAt = activities.FirstOrDefault(x => x.Type == ActivityType.Idle && dailyBreakPart1 <= x.Duration && x.Duration < dailyBreakPart2);
 
                             if (activityToCutDayAt != null)
                             {
@@ -441,7 +441,7 @@ namespace TachiFox3.Validation.Services
 
                             }
 
-                            dailyIdlePeriod = new DailyIdlePeriod();
+                            dailyIdlePeriod = dailyIdlePeriod ?? new DailyIdlePeriod();
 
                             dailyIdlePeriod.Activities.Add(lastActivity);
 
@@ -543,6 +543,8 @@ namespace TachiFox3.Validation.Services
 
             IValidatableActivity firstActivity = activities.FirstOrDefault();
 
+            if (firstActivity == null) return new CalendarWeekPeriod();
+
             if (!start.HasValue)
             {
                 DateTime activityStartDay = firstActivity.StartDateUTC.Date;
@@ -553,7 +555,7 @@ namespace TachiFox3.Validation.Services
                 }
                 else
                 {
-                    int daysToSubtract = ((int)firstActivity.StartDateUTC.DayOfWeek - (int)firstActivity.StartDateUTC.DayOfWeek + 7) % 7;
+                    int daysToSubtract = ((int)firstActivity.StartDateUTC.DayOfWeek - (int)DayOfWeek.Monday + 7) % 7;
 
                     DateTime previousMonday = firstActivity.StartDateUTC.AddDays(-daysToSubtract);
 
@@ -568,7 +570,7 @@ namespace TachiFox3.Validation.Services
 
                     if (weekStart == DateTime.MinValue)
                     {
-                        int daysToAdd = ((int)firstActivity.StartDateUTC.DayOfWeek - (int)firstActivity.StartDateUTC.DayOfWeek + 7) % 7;
+                        int daysToAdd = ((int)DayOfWeek.Monday - (int)firstActivity.StartDateUTC.DayOfWeek + 7) % 7;
 
                         DateTime nextMonday = firstActivity.StartDateUTC.AddDays(daysToAdd);
 
@@ -584,7 +586,7 @@ namespace TachiFox3.Validation.Services
 
                     if (weekStart == DateTime.MinValue)
                     {
-
+                        weekStart = previousMonday.Date;
                     }
                     else
                     {
@@ -890,7 +892,7 @@ namespace TachiFox3.Validation.Services
 
             while (node != null)
             {
-                if (node.Next != null && (node.Next.Value.Type != ActivityType.Idle || node.Next.Value.Duration < new TimeSpan(0, 15, 0)))
+                if (node.Next != null && node.Value.Type != ActivityType.Idle && (node.Next.Value.Type != ActivityType.Idle || node.Next.Value.Duration < new TimeSpan(0, 15, 0)))
                 {
                     node.Value.EndDateUTC = node.Next.Value.EndDateUTC;
                     node.Value.UpdateDuration();
@@ -902,7 +904,7 @@ namespace TachiFox3.Validation.Services
 
                     if (next != null)
                     {
-                        node = next.Next;
+                        node = next;
                     }
                     else
                     {

@@ -34,6 +34,7 @@ namespace TachiFox3.Validation.Services
                 options = new DefaultValidationOptions();
             }
             var validationResults = new List<IValidationResult>();
+            if (!activities.Any()) return validationResults;
             for (var weekStart = activities.First().StartDateUTC.Date; weekStart < activities.Last().EndDateUTC; weekStart = weekStart.AddDays(7))
             {
                 var period = _activityValidationHelperService.GetCalendarWeek(activities, weekStart, weekStart.AddDays(7));

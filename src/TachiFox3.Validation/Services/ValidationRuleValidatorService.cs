@@ -183,7 +183,7 @@ namespace TachiFox3.Validation.Services
                         ValidationResult error = new ValidationResult();
                         error.Rule = ValidationRule.Weekly26SteeringTimeMax;
                         error.State = ValidationResultState.Error;
-                        error.Date = week.FirstOrDefault().StartDateUTC;
+                        error.Date = week.Select(x => x.StartDateUTC).FirstOrDefault();
                         result.Add(error);
                     }
                 }

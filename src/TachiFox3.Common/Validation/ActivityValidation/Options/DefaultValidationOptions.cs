@@ -78,7 +78,9 @@ namespace TachiFox3.Validation.ActivityValidation.Options
             var options = new DefaultValidationOptions
             {
                 LimitingTimeSpan = new TimeSpan(LimitingTimeSpan.Ticks),
+                AdditionalLimitingTimespans = new List<TimeSpan>(this.AdditionalLimitingTimespans),
                 Comparison = this.Comparison,
+                Operation = this.Operation,
                 Greedy = this.Greedy,
                 GetExactInfractionTime = this.GetExactInfractionTime
             };

@@ -49,6 +49,11 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                     }
                 }
             }
+            else
+            {
+                r.Date = activities.Select(x => x.StartDateUTC.Date).FirstOrDefault();
+                r.State = ValidationResultState.Failed;
+            }
 
             results.Add(r);
             return results;

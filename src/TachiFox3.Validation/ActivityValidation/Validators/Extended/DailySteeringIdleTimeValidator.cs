@@ -125,6 +125,8 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                                 }
 
                             }
+                            else if (act.Type == ActivityType.Steering)
+                                sharedDrivingHours += act.Duration;
                         }
 
                         if (sharedIdleTime >= options.MinBreakLong)
@@ -134,6 +136,16 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                         }
                     }
                 }
+            }
+
+            if (sharedDrivingHours > options.MaxSteeringPeriodWithoutBreak)
+            {
+                r.Rule = rule;
+                r.State = ValidationResultState.Failed;
+                r.Date = GetInfractionTime(options.GetExactInfractionTime, activities[activities.Count - 1], sharedDrivingHours, options.MaxSteeringPeriodWithoutBreak);
+                r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
+
+                results.Add(r);
             }
 
             return results;

@@ -75,7 +75,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Basic
 
                     if (!any)
                     {
-                        result.Date = activities.FirstOrDefault().StartDateUTC.Date;
+                        result.Date = activities.Select(x => x.StartDateUTC.Date).FirstOrDefault();
                         result.State = ValidationResultState.Invalid;
                     }
                     break;
