@@ -206,7 +206,7 @@ namespace TachiFox3.Validation.Services
                 currentDay.StartDateUTC = firstNonBreakActivity.StartDateUTC;
 
                 //Make a deep copy of the original data (necessary due to change of data)
-                List<IValidatableActivity> tmp = activities.SkipWhile(x => x.StartDateUTC < firstNonBreakActivity.StartDateUTC).Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+                List<IValidatableActivity> tmp = activities.SkipWhile(x => x.StartDateUTC < firstNonBreakActivity.StartDateUTC).Select(x => x.DeepCopy()).ToList();
 
                 //Order/Merge activities together to be sure all (daily)-idles are in one activity block
                 IList<IValidatableActivity> mergedActivity = this.MergeActivitiesAndCopy(tmp);
@@ -333,7 +333,7 @@ namespace TachiFox3.Validation.Services
             List<IPeriod> days = new List<IPeriod>();
 
             //Make a deep copy of the original data (necessary due to change of data)
-            List<IValidatableActivity> tmpActivities = activities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            List<IValidatableActivity> tmpActivities = activities.Select(x => x.DeepCopy()).ToList();
 
             IValidatableActivity firstNonBreakActivity = tmpActivities.FirstOrDefault(x => x.Type != ActivityType.Idle);
 
@@ -711,7 +711,7 @@ namespace TachiFox3.Validation.Services
         {
             var activities = new List<IValidatableActivity>();
 
-            List<IValidatableActivity> OriginalActivities = originalActivities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            List<IValidatableActivity> OriginalActivities = originalActivities.Select(x => x.DeepCopy()).ToList();
 
             switch (mode)
             {
@@ -918,7 +918,7 @@ namespace TachiFox3.Validation.Services
 
         public IList<IValidatableActivity> FillWithMissingActivities(IList<IValidatableActivity> activities, DateTime starTime, DateTime endTime)
         {
-            List<IValidatableActivity> filledWithMissingActivities = activities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            List<IValidatableActivity> filledWithMissingActivities = activities.Select(x => x.DeepCopy()).ToList();
 
             int cnt = 1;
             int count = activities.Count;
@@ -991,7 +991,7 @@ namespace TachiFox3.Validation.Services
         #region Copy-Method
         public IList<IValidatableActivity> MergeActivitiesAndCopy(IList<IValidatableActivity> activities)
         {
-            IList<IValidatableActivity> clone = activities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            IList<IValidatableActivity> clone = activities.Select(x => x.DeepCopy()).ToList();
 
             MergeActivities(ref clone);
 
@@ -1000,7 +1000,7 @@ namespace TachiFox3.Validation.Services
 
         public IList<IValidatableActivity> MergeWorkingActivitiesAndCopy(IList<IValidatableActivity> activities)
         {
-            IList<IValidatableActivity> clone = activities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            IList<IValidatableActivity> clone = activities.Select(x => x.DeepCopy()).ToList();
 
             this.MergeWorkingActivities(ref clone);
 
@@ -1009,7 +1009,7 @@ namespace TachiFox3.Validation.Services
 
         public IList<IValidatableActivity> FillWithBreaksAndCopy(IList<IValidatableActivity> activities, DateTime start, DateTime end, bool breakDays)
         {
-            List<IValidatableActivity> clone = activities.Select(x => (IValidatableActivity)x.DeepCopy()).ToList();
+            List<IValidatableActivity> clone = activities.Select(x => x.DeepCopy()).ToList();
 
             this.FillWithBreaks(clone, start, end, breakDays);
 
