@@ -62,12 +62,12 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                 .Where(x => x.StartDateUTC >= firstActivity && x.EndDateUTC <= lastActivity);
 
             //Tevékenységek szétszedése 9 órás blokkokra
-            if (workingDayBlocks.ToList().FindIndex(x => x.Type == ActivityType.Break && x.Duration >= new TimeSpan(9, 0, 0)) > 0)
+            if (workingDayBlocks.ToList().FindIndex(x => x.Type == ActivityType.Break && x.Duration >= options.MinDailyIdleTimeShort) > 0)
             {
                 var actualWorkingDayBlockList = new List<IValidatableActivity>();
                 foreach (var w in workingDayBlocks)
                 {
-                    if (w.Duration >= new TimeSpan(9, 0, 0) && w.Type == ActivityType.Break)
+                    if (w.Duration >= options.MinDailyIdleTimeShort && w.Type == ActivityType.Break)
                     {
                         workingDayList.Add(actualWorkingDayBlockList);
                         actualWorkingDayBlockList = new List<IValidatableActivity>();
@@ -92,48 +92,43 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
 
                 var nonCountableActivities
                     = mergedAct
-                    .Where(x => x.Type != ActivityType.Break || (x.Type == ActivityType.Break && x.Duration < new TimeSpan(0, 15, 0)));
+                    .Where(x => x.Type != ActivityType.Break || (x.Type == ActivityType.Break && x.Duration < options.MinBreakShort));
 
                 var countableActivities
                     =
                      mergedAct
-                     .Where(x => x.Type == ActivityType.Break && x.Duration >= new TimeSpan(0, 15, 0));
+                     .Where(x => x.Type == ActivityType.Break && x.Duration >= options.MinBreakShort);
 
                 var acts = nonCountableActivities.Concat(countableActivities);
                 var sharedNonCountableTime = new TimeSpan(nonCountableActivities.Sum(x => x.Duration.Ticks));
                 var sharedCountableTime = new TimeSpan(countableActivities.Sum(x => x.Duration.Ticks));
 
-                var drivingBlockIndex6 = nonCountableActivities.ToList().FindIndex(x => x.Duration > new TimeSpan(6, 0, 0));
-                var drivingBlockIndex9 = nonCountableActivities.ToList().FindIndex(x => x.Duration > new TimeSpan(9, 0, 0));
+                var drivingBlockIndex6 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayShort);
+                var drivingBlockIndex9 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayLong);
 
                 if (drivingBlockIndex6 >= 0)
                 {
                     var r = new ValidationResult();
                     r.State = ValidationResultState.Failed;
-                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex6), nonCountableActivities.ToList().ElementAt(drivingBlockIndex6).Duration, new TimeSpan(6, 0, 0));
+                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex6), nonCountableActivities.ToList().ElementAt(drivingBlockIndex6).Duration, options.MaxWorkingDayShort);
                     r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
                     r.Rule = ValidationRule.DailyWorkingRest;
 
                     results.Add(r);
                 }
-                else if (sharedNonCountableTime > new TimeSpan(6, 0, 0) && sharedNonCountableTime <= new TimeSpan(9, 0, 0))
+                else if (sharedNonCountableTime > options.MaxWorkingDayShort && sharedNonCountableTime <= options.MaxWorkingDayLong)
                 {
-                    if (sharedCountableTime >= new TimeSpan(0, 30, 0))
+                    if (sharedCountableTime >= options.MinBreakMedium)
                         continue; // Ha hat 30 perces van
                     else
                     {
-                        var date = default(DateTime);
-                        var timeLimit = new TimeSpan(6, 0, 0);
-                        date = FindOvertime(acts, timeLimit);
                         var r = new ValidationResult();
                         r.State = ValidationResultState.Failed;
-                        r.Date = date;
+                        r.Date = FindOvertime(acts, options.MaxWorkingDayShort);
                         r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
                         r.Rule = ValidationRule.DailyWorkingRest;
 
                         results.Add(r);
-                        r = new ValidationResult();
-
                     }
                 }
 
@@ -141,28 +136,23 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                 {
                     var r = new ValidationResult();
                     r.State = ValidationResultState.Failed;
-                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex9), nonCountableActivities.ToList().ElementAt(drivingBlockIndex9).Duration, new TimeSpan(9, 0, 0));
+                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex9), nonCountableActivities.ToList().ElementAt(drivingBlockIndex9).Duration, options.MaxWorkingDayLong);
                     r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
                     r.Rule = ValidationRule.DailyDrivingRest;
 
                     results.Add(r);
                 }
-                else if (sharedNonCountableTime > new TimeSpan(9, 0, 0))
+                else if (sharedNonCountableTime > options.MaxWorkingDayLong)
                 {
-                    if (sharedCountableTime >= new TimeSpan(0, 45, 0))
+                    if (sharedCountableTime >= options.MinBreakLong)
                         continue; // Ha hat 45 perces van
                     else
                     {
-                        var drivingRestRule = ValidationRule.DailyDrivingRest;
-                        var date = default(DateTime);
-                        var timeLimit = new TimeSpan(9, 0, 0);
-                        date = FindOvertime(acts, timeLimit);
-
                         var r = new ValidationResult();
                         r.State = ValidationResultState.Failed;
-                        r.Date = date;
+                        r.Date = FindOvertime(acts, options.MaxWorkingDayLong);
                         r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
-                        r.Rule = drivingRestRule;
+                        r.Rule = ValidationRule.DailyDrivingRest;
 
                         results.Add(r);
                     }
