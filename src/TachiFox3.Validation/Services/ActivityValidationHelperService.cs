@@ -520,13 +520,13 @@ namespace TachiFox3.Validation.Services
                         newDay.EndDateUTC = newDay.StartDateUTC;
                         newDay.Duration = new TimeSpan(0);
 
-                        IPeriod tmpDateMinus = days.FirstOrDefault(x => x.StartDateUTC.Date == newDay.StartDateUTC.AddDays(-1).Date);
+                        IPeriod previousDay = days.FirstOrDefault(x => x.StartDateUTC.Date == newDay.StartDateUTC.AddDays(-1).Date);
 
-                        int indexToInset = days.IndexOf(tmpDateMinus)+1;
+                        int indexToInsert = days.IndexOf(previousDay)+1;
 
-                        if (indexToInset == -1) indexToInset = 0;
+                        if (indexToInsert == -1) indexToInsert = 0;
 
-                        days.Insert(indexToInset, newDay);
+                        days.Insert(indexToInsert, newDay);
 
                         dailyIdlePeriods.Add(newDay);
                     }
@@ -711,12 +711,12 @@ namespace TachiFox3.Validation.Services
         {
             var activities = new List<IValidatableActivity>();
 
-            List<IValidatableActivity> OriginalActivities = originalActivities.Select(x => x.DeepCopy()).ToList();
+            List<IValidatableActivity> copiedActivities = originalActivities.Select(x => x.DeepCopy()).ToList();
 
             switch (mode)
             {
                 case ValidationOptionDurationTrimMode.FillOrTrimBoth:
-                    activities.AddRange(OriginalActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
+                    activities.AddRange(copiedActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
 
                     if (activities.Any())
                     {
@@ -760,7 +760,7 @@ namespace TachiFox3.Validation.Services
                     break;
 
                 case ValidationOptionDurationTrimMode.TrimBoth:
-                    activities.AddRange(OriginalActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
+                    activities.AddRange(copiedActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
 
                     foreach (IValidatableActivity activity in activities)
                     {
@@ -789,7 +789,7 @@ namespace TachiFox3.Validation.Services
                     break;
 
                 case ValidationOptionDurationTrimMode.FillBoth:
-                    activities.AddRange(OriginalActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
+                    activities.AddRange(copiedActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
 
                     if (activities.Any())
                     {
@@ -804,15 +804,15 @@ namespace TachiFox3.Validation.Services
                         IValidatableActivity lastActivity3 = activities.LastOrDefault();
                         if (lastActivity3.EndDateUTC < end)
                         {
-                            var idleBeginning = new ValidatableActivity { StartDateUTC = lastActivity3.EndDateUTC, EndDateUTC = end, Type = ActivityType.Idle };
-                            idleBeginning.UpdateDuration();
-                            activities.Add(idleBeginning);
+                            var idleEnd = new ValidatableActivity { StartDateUTC = lastActivity3.EndDateUTC, EndDateUTC = end, Type = ActivityType.Idle };
+                            idleEnd.UpdateDuration();
+                            activities.Add(idleEnd);
                         }
                     }
 
                     break;
                 case ValidationOptionDurationTrimMode.None:
-                    activities.AddRange(OriginalActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
+                    activities.AddRange(copiedActivities.Where(x => x.EndDateUTC > start && x.StartDateUTC < end));
 
                     break;
                 case ValidationOptionDurationTrimMode.TrimStart:
@@ -916,7 +916,7 @@ namespace TachiFox3.Validation.Services
             activities = new List<IValidatableActivity>(mergeActivities);
         }
 
-        public IList<IValidatableActivity> FillWithMissingActivities(IList<IValidatableActivity> activities, DateTime starTime, DateTime endTime)
+        public IList<IValidatableActivity> FillWithMissingActivities(IList<IValidatableActivity> activities, DateTime startTime, DateTime endTime)
         {
             List<IValidatableActivity> filledWithMissingActivities = activities.Select(x => x.DeepCopy()).ToList();
 
@@ -963,7 +963,7 @@ namespace TachiFox3.Validation.Services
 
             //Fill dataset at the begining and end if there is any hole missing
 
-            List<DateTime> days = starTime.getDaysBetweenDates(endTime);
+            List<DateTime> days = startTime.getDaysBetweenDates(endTime);
 
             foreach (DateTime day in days)
             {
@@ -977,7 +977,7 @@ namespace TachiFox3.Validation.Services
 
             TimeSpan timeSpan = new TimeSpan(filledWithMissingActivities.Sum(x => x.Duration.Ticks));
 
-            if (new TimeSpan((endTime - starTime).Days + 1, 0, 0, 0) != timeSpan)
+            if (new TimeSpan((endTime - startTime).Days + 1, 0, 0, 0) != timeSpan)
             {
                 System.Diagnostics.Debug.WriteLine("fehler");
             }

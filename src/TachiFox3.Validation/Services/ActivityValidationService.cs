@@ -17,13 +17,13 @@ namespace TachiFox3.Validation.Services
             _activityValidationHelperService = activityValidationHelperService;
         }
 
-        public IList<IValidationResult> ValidateWeeklyActivities(IList<IValidatableActivity> activities, IList<IValidatableActivity> additionalActivites, IValidationOption options)
+        public IList<IValidationResult> ValidateWeeklyActivities(IList<IValidatableActivity> activities, IList<IValidatableActivity> additionalActivities, IValidationOption options)
         {
             if (options == null)
             {
                 options = new DefaultValidationOptions();
             }
-            var validationResults = ValidateWeeklyActivitiesSerial(activities, additionalActivites, options);
+            var validationResults = ValidateWeeklyActivitiesSerial(activities, additionalActivities, options);
             return validationResults;
         }
 

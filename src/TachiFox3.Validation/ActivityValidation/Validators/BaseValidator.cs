@@ -32,36 +32,36 @@ namespace TachiFox3.Validation.ActivityValidation.Validators
         /// <returns></returns>
         protected static bool Compare(TimeSpan currentValue, ValidationOptionComparison o, TimeSpan limitingValue)
         {
-            var comparationResult = false;
+            var comparisonResult = false;
 
             switch (o)
             {
                 case ValidationOptionComparison.EqualTo:
-                    comparationResult = currentValue == limitingValue;
+                    comparisonResult = currentValue == limitingValue;
                     break;
 
                 case ValidationOptionComparison.NotEqualTo:
-                    comparationResult = currentValue != limitingValue;
+                    comparisonResult = currentValue != limitingValue;
                     break;
 
                 case ValidationOptionComparison.LessThan:
-                    comparationResult = currentValue < limitingValue;
+                    comparisonResult = currentValue < limitingValue;
                     break;
 
                 case ValidationOptionComparison.LessThanOrEqualTo:
-                    comparationResult = currentValue <= limitingValue;
+                    comparisonResult = currentValue <= limitingValue;
                     break;
 
                 case ValidationOptionComparison.GreaterThan:
-                    comparationResult = currentValue > limitingValue;
+                    comparisonResult = currentValue > limitingValue;
                     break;
 
                 case ValidationOptionComparison.GreaterThanOrEqualTo:
-                    comparationResult = currentValue >= limitingValue;
+                    comparisonResult = currentValue >= limitingValue;
                     break;
             }
 
-            return comparationResult;
+            return comparisonResult;
         }
 
         /// <summary>

@@ -36,11 +36,11 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
             customOptions.Comparison = ValidationOptionComparison.LessThanOrEqualTo;
 
             //Legfeljebb 2x10 órás periódusok vizsgálata
-            var ss = new BasicValidator(ActivityType.Steering);
+            var steeringValidator = new BasicValidator(ActivityType.Steering);
             var steeringDetails = new List<IValidationResult>();
             foreach (var day in activities.GroupBy(x => x.StartDateUTC.Date))
             {
-                steeringDetails.AddRange(ss.Validate(day.ToList(), customOptions, ValidationRule.DailySteeringTime));
+                steeringDetails.AddRange(steeringValidator.Validate(day.ToList(), customOptions, ValidationRule.DailySteeringTime));
             }
 
             if (steeringDetails.Count(x => x.State == ValidationResultState.Invalid) > options.MaxWeeklySteeringTimesLong)

@@ -44,8 +44,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
 
                 if (options.GetExactInfractionTime == true)
                 {
-                    var wut = duration - limit;
-                    result.Date = activity.EndDateUTC - wut;
+                    result.Date = activity.EndDateUTC - (duration - limit);
                 }
                 else
                 {
