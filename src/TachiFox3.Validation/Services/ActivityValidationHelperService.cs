@@ -656,11 +656,7 @@ namespace TachiFox3.Validation.Services
         {
             TimeSpan minBreakTime = new TimeSpan(0, 15, 0);
 
-            var workTime = new List<IValidatableActivity>();
-
-            workTime = activities.Where(x => x.Type != ActivityType.Idle || x.Duration < minBreakTime).ToList();
-
-            return workTime;
+            return activities.Where(x => x.Type != ActivityType.Idle || x.Duration < minBreakTime).ToList();
         }
 
         public bool WorkedOnSunday(IList<IValidatableActivity> activities, DateTime lastDayOfWeek)

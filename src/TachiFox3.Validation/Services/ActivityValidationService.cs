@@ -23,8 +23,7 @@ namespace TachiFox3.Validation.Services
             {
                 options = new DefaultValidationOptions();
             }
-            var validationResults = ValidateWeeklyActivitiesSerial(activities, additionalActivities, options);
-            return validationResults;
+            return ValidateWeeklyActivitiesSerial(activities, additionalActivities, options);
         }
 
         public IList<IValidationResult> ValidateArv26Activities(IList<IValidatableActivity> activities, IValidationOption options)

@@ -236,12 +236,11 @@ namespace TachiFox3.Validation.Services
 
                 if (!result.Any())
                 {
-                    ValidationResult validResult = new ValidationResult
+                    result.Add(new ValidationResult
                     {
                         Rule = ValidationRule.DailySteeringIdleTimeMin,
                         State = ValidationResultState.Valid
-                    };
-                    result.Add(validResult);
+                    });
                 }
             }
 

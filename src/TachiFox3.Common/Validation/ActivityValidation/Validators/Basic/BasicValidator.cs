@@ -89,8 +89,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Basic
         public TimeSpan GetActivityDuration(
             IList<IValidatableActivity> activities)
         {
-            TimeSpan ts = new TimeSpan(activities.Sum(x => x.Duration.Ticks));
-            return ts;
+            return new TimeSpan(activities.Sum(x => x.Duration.Ticks));
         }
     }
 }

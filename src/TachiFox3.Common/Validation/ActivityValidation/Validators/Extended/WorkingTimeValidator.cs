@@ -42,8 +42,7 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                 x.Type == ActivityType.Driver_2 ||
                 (x.Type == ActivityType.Break && x.Duration < options.MinBreakShort));
 
-            var ts = new TimeSpan(list.Sum(x => x.Duration.Ticks));
-            return ts;
+            return new TimeSpan(list.Sum(x => x.Duration.Ticks));
         }
     }
 }
