@@ -221,8 +221,6 @@ namespace TachiFox3.Validation.Services
                     {
                         if (cutLastBreak)
                         {
-                            DateTime dailyIdleShortEnd = activityToCutDayAt.StartDateUTC.AddTicks(currentDay.StartDateUTC.TimeOfDay.Add(dailyDuration).Add(-dailyIdleTimeMedium).Ticks);
-
                             DateTime dayPeriodEnd = currentDay.StartDateUTC.AddTicks(dailyDuration.Add(-dailyIdleTimeMedium).Ticks);
 
                             if (activityToCutDayAt.StartDateUTC <= dayPeriodEnd)
@@ -286,17 +284,17 @@ namespace TachiFox3.Validation.Services
                 }
                 else
                 {
-                    IValidatableActivity latestBreak = tmp.Where(x => x.Type == ActivityType.Idle && x.StartDateUTC < currentDay.StartDateUTC.Add(dailyDuration)).OrderByDescending(x => x.Duration).FirstOrDefault();
+                    IValidatableActivity longestBreak = tmp.Where(x => x.Type == ActivityType.Idle && x.StartDateUTC < currentDay.StartDateUTC.Add(dailyDuration)).OrderByDescending(x => x.Duration).FirstOrDefault();
 
-                    if (latestBreak != null)
+                    if (longestBreak != null)
                     {
-                        if ((latestBreak.EndDateUTC - currentDay.StartDateUTC) <= dailyIdleTimeShort)
+                        if ((longestBreak.EndDateUTC - currentDay.StartDateUTC) <= dailyIdleTimeShort)
                         {
                             currentDay.EndDateUTC = currentDay.StartDateUTC.Add(dailyDuration);
                         }
                         else
                         {
-                            currentDay.EndDateUTC = latestBreak.EndDateUTC;
+                            currentDay.EndDateUTC = longestBreak.EndDateUTC;
                         }
                     }
                     else

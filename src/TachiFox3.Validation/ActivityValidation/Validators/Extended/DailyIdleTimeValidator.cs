@@ -41,8 +41,8 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
             {
                 if (fullDailyIdleTime.Duration < options.MinDailyIdleTimeNormal)
                 {
-                    var normalDailyIdleTime = activities.FirstOrDefault(x => x.Type == ActivityType.Break && x.Duration >= options.MinDailyIdleTimeShortPart1 && x.Duration < options.MinDailyIdleTimeShort); //Legalább 9 órás
-                    if (normalDailyIdleTime == null)
+                    var dailyIdleTimePart1 = activities.FirstOrDefault(x => x.Type == ActivityType.Break && x.Duration >= options.MinDailyIdleTimeShortPart1 && x.Duration < options.MinDailyIdleTimeShort); //Legalább 9 órás
+                    if (dailyIdleTimePart1 == null)
                     {
                         r.Date = fullDailyIdleTime.EndDateUTC;
                         r.State = ValidationResultState.Failed;

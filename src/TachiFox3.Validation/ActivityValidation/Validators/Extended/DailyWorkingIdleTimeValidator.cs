@@ -103,14 +103,14 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                 var sharedNonCountableTime = new TimeSpan(nonCountableActivities.Sum(x => x.Duration.Ticks));
                 var sharedCountableTime = new TimeSpan(countableActivities.Sum(x => x.Duration.Ticks));
 
-                var drivingBlockIndex6 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayShort);
-                var drivingBlockIndex9 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayLong);
+                var workingBlockIndex6 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayShort);
+                var workingBlockIndex9 = nonCountableActivities.ToList().FindIndex(x => x.Duration > options.MaxWorkingDayLong);
 
-                if (drivingBlockIndex6 >= 0)
+                if (workingBlockIndex6 >= 0)
                 {
                     var r = new ValidationResult();
                     r.State = ValidationResultState.Failed;
-                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex6), nonCountableActivities.ToList().ElementAt(drivingBlockIndex6).Duration, options.MaxWorkingDayShort);
+                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(workingBlockIndex6), nonCountableActivities.ToList().ElementAt(workingBlockIndex6).Duration, options.MaxWorkingDayShort);
                     r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
                     r.Rule = ValidationRule.DailyWorkingRest;
 
@@ -132,11 +132,11 @@ namespace TachiFox3.Validation.ActivityValidation.Validators.Extended
                     }
                 }
 
-                if (drivingBlockIndex9 >= 0)
+                if (workingBlockIndex9 >= 0)
                 {
                     var r = new ValidationResult();
                     r.State = ValidationResultState.Failed;
-                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(drivingBlockIndex9), nonCountableActivities.ToList().ElementAt(drivingBlockIndex9).Duration, options.MaxWorkingDayLong);
+                    r.Date = GetInfractionTime(options.GetExactInfractionTime, nonCountableActivities.ToList().ElementAt(workingBlockIndex9), nonCountableActivities.ToList().ElementAt(workingBlockIndex9).Duration, options.MaxWorkingDayLong);
                     r.Remark = r.Date.TimeOfDay.ToHourMinuteString();
                     r.Rule = ValidationRule.DailyDrivingRest;
 
